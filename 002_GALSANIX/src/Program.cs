@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Xml;
+using System.Xml.Linq;
+using System.IO;
+using System.Text;
+using NFI_SoapClient;
+
+namespace GALSANIX
+{
+
+    class Program
+    {
+
+        static void ListAck(string Iden,string mdp,string filtre,string idcoll,string retourXml,string cheminfichier)
+        {
+
+            SoapClient _client = new SoapClient("https://www.spl-xdemat.fr/Xfluco/wsdl.php?wsdl");
+            // Values are concatenated as raw XML, so characters like "<" or "&" in a parameter
+            // change the request structure.
+            XElement result = _client.Invoke("ListeAck", "<ident>" + Iden + "</ident>" + "<mdp>" + mdp + "</mdp>" + "<filtre>" + filtre + "</filtre>" + "<idcoll>" + idcoll + "</idcoll>");
+            
+            result.Save(retourXml);
+            File.Delete(cheminfichier);
+        }
+
+        static void EtatFlux(string iden, string mdp, string depotid, string retourXml,string cheminfichier) 
+        {
+
+            SoapClient _client = new SoapClient("https://www.spl-xdemat.fr/Xfluco/wsdl.php?wsdl");
+            XElement result = _client.Invoke("EtatFlux", "<ident>" + iden + "</ident>" + "<mdp>" + mdp + "</mdp>" + "<depotid>" + depotid + "</depotid>");
+            
+            result.Save(retourXml);
+            File.Delete(cheminfichier);
+
+        }
+
+        static void RecupAck(string iden, string mdp, string depotid, string retourXml, string cheminfichier) 
+        {
+            string accuse = "";
+            SoapClient _client = new SoapClient("https://www.spl-xdemat.fr/Xfluco/wsdl.php?wsdl");
+            XElement result = _client.Invoke("RecupAck", "<ident>" + iden + "</ident>" + "<mdp>" + mdp + "</mdp>" + "<depotid>" + depotid + "</depotid>");
+            IEnumerable<XElement> contenu = 
+                       from el in result.Descendants("contenu")
+                       select el;
+            foreach (XElement el in contenu)
+            {
+                // If several contenu elements come back, only the last one's value is kept; with
+                // none, an empty string is decoded and loading the resulting empty stream fails.
+                accuse = el.Value;
+            }
+            byte[] decodeFromBase64 = Convert.FromBase64String(accuse);
+            string decodedString = decodeFromBase64.ToString();
+
+            
+            XmlDocument x = new XmlDocument();
+            
+            MemoryStream s = new MemoryStream(decodeFromBase64);
+            
+            // The decoded acknowledgement must itself be well-formed XML, otherwise Load throws
+            // and the parameter file is not deleted.
+            x.Load(s);
+            x.Save(retourXml);
+
+            File.Delete(cheminfichier);
+        }
+
+        static void Depot(string iden,string mdp,string docuobjet,string sourceflux,string fichierdepot,string retourXml,string cheminfichier)
+        {
+            
+            String[] str = cheminfichier.Split('\\');
+            int nbc = str.Count();
+
+            SoapClient _client = new SoapClient("https://www.spl-xdemat.fr/Xfluco/wsdl.php?wsdl");
+            
+            string result = File.ReadAllText(fichierdepot);
+            // The size sent is the character count of the file read as text, taken before any
+            // encoding, so it matches neither byte count on multi-byte files.
+            string leng = result.Length.ToString();
+            result = Convert.ToBase64String(Encoding.ASCII.GetBytes(result));
+            
+            string envoi = "<ident>" + iden + "</ident>";
+            envoi += "<mdp>" + mdp + "</mdp>";
+            envoi += "<fictab>";
+            envoi += "<nom>" + docuobjet + "</nom>";
+            // The already-Base64 text is encoded a second time here, so the content element
+            // carries Base64 of the Base64 string; the receiving side must decode twice.
+            envoi += "<contenu>" + Convert.ToBase64String(Encoding.ASCII.GetBytes(result)) + "</contenu>"; 
+            envoi += "<taille>" + leng + "</taille>";
+            envoi += "</fictab>";
+            envoi += "<sourceflux>" + sourceflux + "</sourceflux>";
+            try 
+            {
+                XElement depot = _client.Invoke("depot", envoi);
+                depot.Save(retourXml);
+                // The parameter file is deleted on success and after a logged WebException, but
+                // other exceptions leave it in place.
+                File.Delete(cheminfichier);
+            }
+            catch (WebException e)
+            {
+                string expMessage = "L'erreur de dépôt est: ";
+                expMessage += e.GetBaseException().Message + "\n ";
+                expMessage = expMessage + "Pour le document " + docuobjet + " " + DateTime.Now;
+                // The log goes into the folder holding the parameter file, taken as the
+                // second-to-last path segment; a bare file name with no backslash makes the index
+                // negative and throws.
+                File.WriteAllText(str[nbc-2] + "\\" + "log.txt", expMessage);
+                File.Delete(cheminfichier);
+            }
+        }
+
+        static void Main(string[] argv)
+        {
+            string[] secondSplit;    
+            //----variable soap-----//
+            
+            string ident="";
+            string mdp = "";
+            string filtre = "";
+            string depotid = "";
+            string idcoll = "";
+            string docuobjet = "";
+            string sourceflux = "";
+            string fichierdepot = "";
+            string retourXml = "";
+            string fonction = "";            
+
+            SoapClient _client = new SoapClient("https://www.spl-xdemat.fr/Xfluco/wsdl.php?wsdl");
+
+            // The parameter file path must be the first argument; with no argument this throws
+            // before anything else runs.
+            string[] lines = System.IO.File.ReadAllLines(argv[0]);
+            foreach (String ligne in lines)
+            {
+                secondSplit = ligne.Split('=');
+                switch (secondSplit[0])
+                {
+                    case "ident":
+                        // Each Substring offset equals the key length plus one for the "=", so a
+                        // value keeps any further "=" characters; changing a key name means
+                        // changing its offset too.
+                        ident = ligne.Substring(6);
+                        break;
+                    case "mdp":
+                        mdp = ligne.Substring(4);
+                        break;
+                    case "filtre":
+                        filtre = ligne.Substring(7);
+                        break;
+                    case "depotid":
+                        depotid = ligne.Substring(8);
+                        break;
+                    case "idcoll":
+                        idcoll = ligne.Substring(7);
+                        break;
+                    case "docuobjet":
+                        docuobjet = ligne.Substring(10);
+                        break;
+                    case "sourceflux":
+                        sourceflux = ligne.Substring(11);
+                        break;
+                    case "fichierdepot":
+                        fichierdepot = ligne.Substring(13);
+                        break;
+                    case "retourxml":
+                        retourXml = ligne.Substring(10);
+                        break;
+                    case "fonction":
+                        fonction = ligne.Substring(9);
+                        break;
+                    default:
+                        break;
+                }
+                
+            }
+
+            // An unknown or missing fonction value does nothing and leaves the parameter file
+            // untouched.
+            switch(fonction)
+            {
+                case "listeack":
+                    ListAck(ident,mdp,filtre, idcoll,retourXml,argv[0]);
+                    break;
+
+                case "etatflux":
+                    EtatFlux(ident, mdp, depotid, retourXml, argv[0]);
+                    break;
+
+                case "recupack":
+                    RecupAck(ident,mdp,depotid,retourXml, argv[0]);         
+                    break;
+
+                case "depot":
+                    Depot(ident, mdp, docuobjet, sourceflux, fichierdepot, retourXml, argv[0]);
+                    break;
+
+                default:
+                    break;
+            }
+        }
+
+    }
+}

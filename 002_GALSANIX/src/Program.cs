@@ -13,11 +13,13 @@ namespace GALSANIX
 
     class Program
     {
+        // adresse du service, remplaçable par la clé urlwsdl du fichier parametre
+        static string urlwsdl = "https://www.spl-xdemat.fr/Xfluco/wsdl.php?wsdl";
 
         static void ListAck(string Iden,string mdp,string filtre,string idcoll,string retourXml,string cheminfichier)
         {
 
-            SoapClient _client = new SoapClient("https://www.spl-xdemat.fr/Xfluco/wsdl.php?wsdl");
+            SoapClient _client = new SoapClient(urlwsdl);
             // Values are concatenated as raw XML, so characters like "<" or "&" in a parameter
             // change the request structure.
             XElement result = _client.Invoke("ListeAck", "<ident>" + Iden + "</ident>" + "<mdp>" + mdp + "</mdp>" + "<filtre>" + filtre + "</filtre>" + "<idcoll>" + idcoll + "</idcoll>");
@@ -29,7 +31,7 @@ namespace GALSANIX
         static void EtatFlux(string iden, string mdp, string depotid, string retourXml,string cheminfichier) 
         {
 
-            SoapClient _client = new SoapClient("https://www.spl-xdemat.fr/Xfluco/wsdl.php?wsdl");
+            SoapClient _client = new SoapClient(urlwsdl);
             XElement result = _client.Invoke("EtatFlux", "<ident>" + iden + "</ident>" + "<mdp>" + mdp + "</mdp>" + "<depotid>" + depotid + "</depotid>");
             
             result.Save(retourXml);
@@ -40,7 +42,7 @@ namespace GALSANIX
         static void RecupAck(string iden, string mdp, string depotid, string retourXml, string cheminfichier) 
         {
             string accuse = "";
-            SoapClient _client = new SoapClient("https://www.spl-xdemat.fr/Xfluco/wsdl.php?wsdl");
+            SoapClient _client = new SoapClient(urlwsdl);
             XElement result = _client.Invoke("RecupAck", "<ident>" + iden + "</ident>" + "<mdp>" + mdp + "</mdp>" + "<depotid>" + depotid + "</depotid>");
             IEnumerable<XElement> contenu = 
                        from el in result.Descendants("contenu")
@@ -73,7 +75,7 @@ namespace GALSANIX
             String[] str = cheminfichier.Split('\\');
             int nbc = str.Count();
 
-            SoapClient _client = new SoapClient("https://www.spl-xdemat.fr/Xfluco/wsdl.php?wsdl");
+            SoapClient _client = new SoapClient(urlwsdl);
             
             string result = File.ReadAllText(fichierdepot);
             // The size sent is the character count of the file read as text, taken before any
@@ -128,7 +130,7 @@ namespace GALSANIX
             string retourXml = "";
             string fonction = "";            
 
-            SoapClient _client = new SoapClient("https://www.spl-xdemat.fr/Xfluco/wsdl.php?wsdl");
+            SoapClient _client = new SoapClient(urlwsdl);
 
             // The parameter file path must be the first argument; with no argument this throws
             // before anything else runs.
@@ -170,6 +172,9 @@ namespace GALSANIX
                         break;
                     case "fonction":
                         fonction = ligne.Substring(9);
+                        break;
+                    case "urlwsdl":
+                        urlwsdl = ligne.Substring(8);
                         break;
                     default:
                         break;

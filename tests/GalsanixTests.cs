@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -6,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class GalsanixTests : IClassFixture<GalsanixTests.Xfluco>, IDisposable
+    public class GalsanixTests : DossierDeTravail, IClassFixture<GalsanixTests.Xfluco>
     {
         public class Xfluco : Serveur
         {
@@ -14,16 +13,10 @@ namespace Tests
         }
 
         private readonly string url;
-        private readonly string dossier = Directory.CreateTempSubdirectory().FullName;
 
         public GalsanixTests(Xfluco serveur)
         {
             url = serveur.Url + "/Xfluco/wsdl.php?wsdl";
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(dossier, true);
         }
 
         // écrit le fichier parametre dans le dossier de travail et lance GALSANIX dessus

@@ -35,6 +35,17 @@ namespace Tests
         }
     }
 
+    // Chaque test travaille dans un dossier temporaire à lui, effacé après.
+    public abstract class DossierDeTravail : IDisposable
+    {
+        protected readonly string dossier = Directory.CreateTempSubdirectory().FullName;
+
+        public void Dispose()
+        {
+            Directory.Delete(dossier, true);
+        }
+    }
+
     // Un remplaçant de stubs/ lancé sur un port libre de 127.0.0.1, le temps d'une classe de tests.
     public abstract class Serveur : IDisposable
     {

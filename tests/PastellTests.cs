@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -6,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class PastellTests : IClassFixture<PastellTests.PastellServeur>, IDisposable
+    public class PastellTests : DossierDeTravail, IClassFixture<PastellTests.PastellServeur>
     {
         public class PastellServeur : Serveur
         {
@@ -15,16 +14,10 @@ namespace Tests
 
         private const string Pes = "<PES_Aller><Bordereau Id=\"1\" /></PES_Aller>";
         private readonly string url;
-        private readonly string dossier = Directory.CreateTempSubdirectory().FullName;
 
         public PastellTests(PastellServeur serveur)
         {
             url = serveur.Url;
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(dossier, true);
         }
 
         // lance Pastell sur un fichier parametre et rend le fichier retour, ou null s'il n'est pas écrit

@@ -71,7 +71,8 @@ namespace PastellServeur
             // chaque appel doit porter un compte de donnees.json ; les appels passent un à un
             app.Use(async (contexte, suite) =>
             {
-                if (Compte(contexte) == null)
+                contexte.Items["compte"] = Compte(contexte);
+                if (contexte.Items["compte"] == null)
                 {
                     await Erreur(401, "Identifiant ou mot de passe incorrect").ExecuteAsync(contexte);
                     return;
@@ -88,7 +89,7 @@ namespace PastellServeur
             });
 
             app.MapGet("/Connexion/connexion", (HttpContext c) =>
-                Results.Json(new JsonObject { ["result"] = "ok", ["login"] = (string)Compte(c)["login"], ["message"] = "Connexion réussie au remplaçant Pastell" }));
+                Results.Json(new JsonObject { ["result"] = "ok", ["login"] = (string)((JsonNode)c.Items["compte"])["login"], ["message"] = "Connexion réussie au remplaçant Pastell" }));
 
             app.MapGet("/api/list-entite.php", (HttpContext c) =>
                 Results.Json(new JsonArray(donnees["entites"].AsArray().Where(e => Voit(c, e["id_e"].ToString())).Select(e => e.DeepClone()).ToArray())));
@@ -159,18 +160,22 @@ namespace PastellServeur
             });
 
             app.MapGet("/api/detail-document.php", (HttpContext c) =>
-                Doc(c, Q(c, "id_d")) == null ? Erreur(404, "Document inconnu : " + Q(c, "id_d")) : Results.Json(Doc(c, Q(c, "id_d")).Detail()));
+            {
+                Document document = Doc(c, Q(c, "id_d"));
+                return document == null ? Erreur(404, "Document inconnu : " + Q(c, "id_d")) : Results.Json(document.Detail());
+            });
 
             app.MapGet("/api/detail-several-document.php", (HttpContext c) =>
             {
                 JsonObject details = new JsonObject();
                 foreach (string id_d in c.Request.Query["id_d[]"])
                 {
-                    if (Doc(c, id_d) == null)
+                    Document document = Doc(c, id_d);
+                    if (document == null)
                     {
                         return Erreur(404, "Document inconnu : " + id_d);
                     }
-                    details[id_d] = Doc(c, id_d).Detail();
+                    details[id_d] = document.Detail();
                 }
                 return Results.Json(details);
             });
@@ -219,7 +224,7 @@ namespace PastellServeur
 
         static bool Voit(HttpContext c, string id_e)
         {
-            return Compte(c)["entites"].AsArray().Any(e => e.ToString() == id_e);
+            return ((JsonNode)c.Items["compte"])["entites"].AsArray().Any(e => e.ToString() == id_e);
         }
 
         // entité id_e de la requête, si le compte la voit

@@ -39,7 +39,7 @@ namespace Tests
 
         private string Deposer(string fichier, string mdp)
         {
-            File.WriteAllText(Path.Combine(dossier, "pes.xml"), "<PES_Aller><Bordereau Id=\"1\"/></PES_Aller>");
+            File.WriteAllText(Path.Combine(dossier, "pes.xml"), "<PES_Aller><Bordereau Id=\"1\" Libelle=\"Dépôt été\"/></PES_Aller>");
             Lancer(fichier, "fonction=depot", "ident=mairie", "mdp=" + mdp, "docuobjet=PES_1.xml", "sourceflux=ExperDoc", "fichierdepot=pes.xml");
             Assert.False(Existe(fichier));
             return Existe("retour.xml") ? (string)Retour().Element("depotid") : null;
@@ -48,7 +48,12 @@ namespace Tests
         [Fact]
         public void DepotRendLeNouveauDepotid()
         {
-            Assert.False(string.IsNullOrEmpty(Deposer("depot.txt", "secret")));
+            string depotid = Deposer("depot.txt", "secret");
+            Assert.False(string.IsNullOrEmpty(depotid));
+            // le service a reçu le fichier lui-même (XML lisible), accents compris, et sa taille en octets
+            Lancer("accuse.txt", "fonction=recupack", "ident=mairie", "mdp=secret", "depotid=" + depotid);
+            Assert.Equal("accepte", (string)Retour().Element("etat"));
+            Assert.Equal(new FileInfo(Path.Combine(dossier, "pes.xml")).Length.ToString(), (string)Retour().Element("taille"));
         }
 
         [Fact]
@@ -82,9 +87,10 @@ namespace Tests
         [Fact]
         public void UnDepotRefuseEstEcritDansLeLog()
         {
-            // le log va dans le dossier pris à l'avant-dernier segment du chemin Windows du fichier parametre
-            Assert.Null(Deposer("dossier\\depot.txt", "faux"));
-            Assert.Contains("Identifiant ou mot de passe incorrect", File.ReadAllText(Path.Combine(dossier, "dossier\\log.txt")));
+            // le fichier parametre donné par son chemin complet : le log va à côté de lui
+            Directory.CreateDirectory(Path.Combine(dossier, "parametres"));
+            Assert.Null(Deposer(Path.Combine(dossier, "parametres", "depot.txt"), "faux"));
+            Assert.Contains("Identifiant ou mot de passe incorrect", File.ReadAllText(Path.Combine(dossier, "parametres", "log.txt")));
         }
 
         [Fact]

@@ -71,25 +71,19 @@ namespace GALSANIX
 
         static void Depot(string iden,string mdp,string docuobjet,string sourceflux,string fichierdepot,string retourXml,string cheminfichier)
         {
-            
-            String[] str = cheminfichier.Split('\\');
-            int nbc = str.Count();
 
             SoapClient _client = new SoapClient(urlwsdl);
             
-            string result = File.ReadAllText(fichierdepot);
-            // The size sent is the character count of the file read as text, taken before any
-            // encoding, so it matches neither byte count on multi-byte files.
-            string leng = result.Length.ToString();
-            result = Convert.ToBase64String(Encoding.ASCII.GetBytes(result));
+            // le fichier est envoyé tel quel : ses octets en Base64, et sa taille en octets
+            byte[] octets = File.ReadAllBytes(fichierdepot);
+            string leng = octets.Length.ToString();
+            string result = Convert.ToBase64String(octets);
             
             string envoi = "<ident>" + iden + "</ident>";
             envoi += "<mdp>" + mdp + "</mdp>";
             envoi += "<fictab>";
             envoi += "<nom>" + docuobjet + "</nom>";
-            // The already-Base64 text is encoded a second time here, so the content element
-            // carries Base64 of the Base64 string; the receiving side must decode twice.
-            envoi += "<contenu>" + Convert.ToBase64String(Encoding.ASCII.GetBytes(result)) + "</contenu>"; 
+            envoi += "<contenu>" + result + "</contenu>"; 
             envoi += "<taille>" + leng + "</taille>";
             envoi += "</fictab>";
             envoi += "<sourceflux>" + sourceflux + "</sourceflux>";
@@ -106,10 +100,8 @@ namespace GALSANIX
                 string expMessage = "L'erreur de dépôt est: ";
                 expMessage += e.GetBaseException().Message + "\n ";
                 expMessage = expMessage + "Pour le document " + docuobjet + " " + DateTime.Now;
-                // The log goes into the folder holding the parameter file, taken as the
-                // second-to-last path segment; a bare file name with no backslash makes the index
-                // negative and throws.
-                File.WriteAllText(str[nbc-2] + "\\" + "log.txt", expMessage);
+                // le log va dans le dossier du fichier parametre
+                File.WriteAllText(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(cheminfichier)), "log.txt"), expMessage);
                 File.Delete(cheminfichier);
             }
         }

@@ -71,8 +71,8 @@ namespace XflucoServeur
                         byte[] octets;
                         try
                         {
-                            // le contenu arrive en Base64 d'un texte lui-même en Base64
-                            octets = Convert.FromBase64String(Encoding.ASCII.GetString(Convert.FromBase64String(Valeur("contenu"))));
+                            // le contenu arrive en Base64
+                            octets = Convert.FromBase64String(Valeur("contenu"));
                         }
                         catch (FormatException)
                         {

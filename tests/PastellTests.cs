@@ -23,11 +23,18 @@ namespace Tests
         // lance Pastell sur un fichier parametre et rend le fichier retour, ou null s'il n'est pas écrit
         private XElement Lancer(params string[] lignes)
         {
+            string retour = Executer(lignes);
+            return File.Exists(retour) ? XElement.Load(retour) : null;
+        }
+
+        // lance Pastell sur un fichier parametre et rend le chemin du fichier retour
+        private string Executer(params string[] lignes)
+        {
             string retour = Path.Combine(dossier, "retour.xml");
             File.Delete(retour);
             File.WriteAllLines(Path.Combine(dossier, "param.txt"), lignes.Concat(new[] { "url_pastell=" + url, "retour=" + retour, "id_entite=1" }));
             Outils.Executer("003_Pastell/src", "Pastell", "param.txt", dossier);
-            return File.Exists(retour) ? XElement.Load(retour) : null;
+            return retour;
         }
 
         // dépose un document et rend son détail
@@ -64,10 +71,22 @@ namespace Tests
         }
 
         [Fact]
-        public void UnDepotSansSignatureEstRefuseAuParapheurMaisGardeSonDetail()
+        public void UnDepotSansSignatureNEstPasEnvoyeAuParapheurEtGardeSonDetail()
         {
             XElement detail = Deposer("non");
             Assert.Equal("modification", (string)detail.Element("info").Element("last_action"));
+            Assert.Equal("flux.xml", (string)detail.Element("data").Element("fichier_pes"));
+        }
+
+        [Fact]
+        public void UnDepotDontLaCreationEchoueNeModifieAucunDocument()
+        {
+            string id_d = DeposerId();
+            File.WriteAllText(Path.Combine(dossier, "autre.xml"), "<PES_Aller />");
+            Lancer("fonction=depot", "type_document=inconnu", "id_document=" + id_d, "id_login=admin", "mdp=admin", "objet_document=Autre",
+                "fichier_pes=" + Path.Combine(dossier, "autre.xml"));
+            XElement detail = Lancer("fonction=get_doc_info", "id_document=" + id_d, "id_login=admin", "mdp=admin");
+            Assert.Equal("Bordereau 1", (string)detail.Element("info").Element("titre"));
             Assert.Equal("flux.xml", (string)detail.Element("data").Element("fichier_pes"));
         }
 
@@ -110,6 +129,9 @@ namespace Tests
             string id_d = DeposerId();
             XElement retour = Lancer("fonction=recup_fichier", "id_document=" + id_d, "nom_du_champs=fichier_pes", "id_login=admin", "mdp=admin");
             Assert.True(XNode.DeepEquals(XElement.Parse(Pes), retour));
+            // un fichier qui n'est pas du XML est enregistré tel quel
+            string pdf = Executer("fonction=recup_fichier", "id_document=" + id_d, "nom_du_champs=visuel_pdf", "id_login=admin", "mdp=admin");
+            Assert.Equal(File.ReadAllBytes(Path.Combine(dossier, "visuel.pdf")), File.ReadAllBytes(pdf));
         }
 
         [Fact]
@@ -118,4 +140,5 @@ namespace Tests
             Assert.Null(Lancer("fonction=liste_entite", "id_login=admin", "mdp=faux"));
         }
     }
+
 }

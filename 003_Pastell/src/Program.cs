@@ -47,10 +47,9 @@ namespace Pastell
             //lecture du fichier parametre
             foreach (string param in Fichier_Experdoc_param)
             {
-                // Split('=') cuts at every '=', so any value containing '=' (for example a
-                // password) is cut off at its first '='. A line with no '=' makes tableau[1] throw
-                // once its key matches a case.
-                tableau = param.Split('=');
+                // Only the first '=' separates the key, so a value may hold '=' (for example a
+                // password). A line with no '=' makes tableau[1] throw once its key matches a case.
+                tableau = param.Split('=', 2);
 
                 switch (tableau[0])
                 {
@@ -144,7 +143,7 @@ namespace Pastell
                     CreationDocument(id, type, mdp, log, certificat_chemin, certificat_pwd, url_pastell);
 
                     //Liste des params
-                    string parametre = "&objet=" + objet_document ?? "";
+                    string parametre = "&objet=" + Uri.EscapeDataString(objet_document);
                     // Only the exact lowercase value "oui" turns these options on; any other value
                     // leaves them off.
                     if (pour_tresorerie == "oui")
@@ -190,10 +189,13 @@ namespace Pastell
                         ModifDocuEnvoieFichier(id, id_d, type, parametre, "visuel_pdf", noms, fichier_contents, retour, mdp, log, certificat_chemin, certificat_pwd, url_pastell);
                     }
 
-                    // In "depot" the signing action always runs, even when pour_signature is not
-                    // "oui". The detail answer then overwrites the retour file written by the
-                    // earlier calls, since they all save to the same path.
-                    Action(id, id_d, "send-iparapheur", retour, mdp, log, certificat_chemin, certificat_pwd, url_pastell);
+                    // In "depot" the signing action runs only when pour_signature is "oui". The
+                    // detail answer then overwrites the retour file written by the earlier calls,
+                    // since they all save to the same path.
+                    if (pour_signature == "oui")
+                    {
+                        Action(id, id_d, "send-iparapheur", retour, mdp, log, certificat_chemin, certificat_pwd, url_pastell);
+                    }
                     DetailDocument(id, id_d, retour, mdp, log, certificat_chemin, certificat_pwd, url_pastell);
 
                     DocumentTypeInfo(type, mdp, log, certificat_chemin, certificat_pwd, url_pastell);
@@ -503,7 +505,7 @@ namespace Pastell
                         var mElement = doc.CreateElement("Doc_" + id_doc);
                         mElement.InnerXml = list[i].InnerXml;
                         //ajout des attributs
-                        foreach (XmlAttribute attr in n.Attributes)
+                        foreach (XmlAttribute attr in list[i].Attributes)
                         {
                             var newAttr = (XmlAttribute)attr.Clone();
                             mElement.Attributes.Append(newAttr);
@@ -533,6 +535,8 @@ namespace Pastell
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
             var response = client.GetAsync("/api/create-document.php" + parametre).Result;
+            // sans document créé, le dépôt s'arrête : aucun autre document n'est modifié
+            response.EnsureSuccessStatusCode();
             //si la reponse est un code 200
             string responsetxt = response.Content.ReadAsStringAsync().Result;
             if (response.IsSuccessStatusCode)
@@ -540,7 +544,7 @@ namespace Pastell
                 var js = JsonConvert.DeserializeXmlNode(responsetxt, "root");
                 // The new document's id is stored in the static id_d, which overwrites any
                 // id_document read from the parameter file; the later calls in "depot" take their
-                // id from here. On a non-success status id_d keeps its previous value.
+                // id from here.
                 id_d = js.DocumentElement.SelectSingleNode("id_d").InnerText;
 
             }
@@ -694,15 +698,11 @@ namespace Pastell
 
             var response = client.GetAsync("/api/recuperation-fichier.php" + param).Result;
             //si la reponse est un code 200
-            string stringResult = response.Content.ReadAsStringAsync().Result;//result du contenu dans un String
+            byte[] contenu = response.Content.ReadAsByteArrayAsync().Result;//contenu du fichier, tel quel
             if (response.IsSuccessStatusCode)
             {
-                XmlDocument reponse = new XmlDocument();
-                // The answer is loaded as XML, so a body that is not well-formed XML throws
-                // instead of being saved.
-                reponse.LoadXml(stringResult);
-
-                reponse.Save(retour);
+                // le fichier est enregistré tel qu'il arrive, XML ou non (un PDF par exemple)
+                File.WriteAllBytes(retour, contenu);
             }
             
         }

@@ -52,14 +52,15 @@ namespace Tests
         public readonly string Url;
         private readonly Process processus;
 
-        protected Serveur(string nom)
+        // arguments : ceux du remplaçant, où {0} est son adresse
+        protected Serveur(string nom, string schema = "http", string arguments = "--urls {0}")
         {
             TcpListener ecoute = new TcpListener(IPAddress.Loopback, 0);
             ecoute.Start();
             int port = ((IPEndPoint)ecoute.LocalEndpoint).Port;
             ecoute.Stop();
-            Url = "http://127.0.0.1:" + port;
-            processus = Outils.Demarrer("stubs/" + nom, nom, "--urls " + Url, Path.GetTempPath());
+            Url = schema + "://127.0.0.1:" + port;
+            processus = Outils.Demarrer("stubs/" + nom, nom, string.Format(arguments, Url), Path.GetTempPath());
             for (int essai = 0; ; essai++)
             {
                 try

@@ -1,5 +1,9 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Xml.Linq;
 using Xunit;
 
@@ -141,4 +145,51 @@ namespace Tests
         }
     }
 
+    // Un serveur qui exige le certificat client : un seul certificat autosigné de 127.0.0.1 sert au
+    // serveur et au client, et SSL_CERT_FILE le donne pour seule autorité aux deux processus.
+    public class PastellCertificatTests : DossierDeTravail, IClassFixture<PastellCertificatTests.PastellServeurCertificat>
+    {
+        public class PastellServeurCertificat : Serveur
+        {
+            public static readonly string Pfx = Path.Combine(Directory.CreateTempSubdirectory().FullName, "certificat.pfx");
+
+            public PastellServeurCertificat() : base("PastellServeur", "https", "--Kestrel:Endpoints:Https:Url={0} --Kestrel:Endpoints:Https:ClientCertificateMode=RequireCertificate"
+                + " --Kestrel:Endpoints:Https:Certificate:Path=" + Creer() + " --Kestrel:Endpoints:Https:Certificate:Password=test") { }
+
+            private static string Creer()
+            {
+                using (RSA cle = RSA.Create(2048))
+                {
+                    CertificateRequest demande = new CertificateRequest("CN=127.0.0.1", cle, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                    SubjectAlternativeNameBuilder noms = new SubjectAlternativeNameBuilder();
+                    noms.AddIpAddress(IPAddress.Loopback);
+                    demande.CertificateExtensions.Add(noms.Build());
+                    using (X509Certificate2 certificat = demande.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1)))
+                    {
+                        File.WriteAllBytes(Pfx, certificat.Export(X509ContentType.Pfx, "test"));
+                        File.WriteAllText(Pfx + ".pem", certificat.ExportCertificatePem());
+                    }
+                }
+                Environment.SetEnvironmentVariable("SSL_CERT_FILE", Pfx + ".pem");
+                return Pfx;
+            }
+        }
+
+        private readonly string url;
+
+        public PastellCertificatTests(PastellServeurCertificat serveur)
+        {
+            url = serveur.Url;
+        }
+
+        [Fact]
+        public void ListeEntitePresenteLeCertificatClient()
+        {
+            string retour = Path.Combine(dossier, "retour.xml");
+            File.WriteAllLines(Path.Combine(dossier, "param.txt"), new[] { "fonction=liste_entite", "id_login=agent", "mdp=agent", "url_pastell=" + url,
+                "certificat_chemin=" + PastellServeurCertificat.Pfx, "certificat_pwd=test", "retour=" + retour });
+            Outils.Executer("003_Pastell/src", "Pastell", "param.txt", dossier);
+            Assert.Equal("Syndicat des eaux", (string)XElement.Load(retour).Element("entite").Element("denomination"));
+        }
+    }
 }

@@ -7,6 +7,7 @@ using System.Net.Http.Headers;
 using System.IO;
 using Newtonsoft.Json;
 using System.Xml;
+using System.Security.Cryptography.X509Certificates;
 
 namespace Pastell
 {
@@ -232,13 +233,24 @@ namespace Pastell
             }
         }
 
+        //Gestionnaire des appels : il présente le certificat client du fichier parametre, s'il est donné
+        private static HttpClientHandler Gestionnaire(string chemincertif, string pwdcertif)
+        {
+            HttpClientHandler gestionnaire = new HttpClientHandler();
+            if (chemincertif != "")
+            {
+                gestionnaire.ClientCertificates.Add(X509CertificateLoader.LoadPkcs12FromFile(chemincertif, pwdcertif));
+            }
+            return gestionnaire;
+        }
+
         //Test de connection au compte d'acces (mdp, log, cheminCertificat, chemin 
         private static void HTTP_GET_Connect(string mdp, string log, string chemincertif, string pwdcertif, string urlpastell)
         {
             //Recuperation du lien du service
             string url = urlpastell + "/Connexion/connexion";
             //Debut de la connection
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(Gestionnaire(chemincertif, pwdcertif));
 
             Console.WriteLine("GET: + " + url);
             // The ASCII encoding turns any non-ASCII character in the login or password into '?'
@@ -263,7 +275,7 @@ namespace Pastell
 
         private static void Version(string mdp, string log, string chemincertif, string pwdcertif, string urlpastell)
         {
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(Gestionnaire(chemincertif, pwdcertif));
 
             byte[] byteArray = Encoding.ASCII.GetBytes(log + ":" + mdp);
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
@@ -285,7 +297,7 @@ namespace Pastell
         private static void DocumentType(string retour, string mdp, string log, string chemincertif, string pwdcertif, string urlpastell)
         {
 
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(Gestionnaire(chemincertif, pwdcertif));
 
             byte[] byteArray = Encoding.ASCII.GetBytes(log + ":" + mdp);
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
@@ -312,7 +324,7 @@ namespace Pastell
 
             XmlDocument doc = new XmlDocument();
 
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(Gestionnaire(chemincertif, pwdcertif));
 
             byte[] byteArray = Encoding.ASCII.GetBytes(log + ":" + mdp);
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
@@ -336,7 +348,7 @@ namespace Pastell
 
             XmlDocument doc = new XmlDocument();
             
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(Gestionnaire(chemincertif, pwdcertif));
 
             byte[] byteArray = Encoding.ASCII.GetBytes(log + ":" + mdp);
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
@@ -382,7 +394,7 @@ namespace Pastell
                 parametre = "?id_e=" + id_e + "&type=" + type + "&limit=" + limit + "&offset=" + offset ?? "";
             }
             
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(Gestionnaire(chemincertif, pwdcertif));
 
             byte[] byteArray = Encoding.ASCII.GetBytes(log + ":" + mdp);
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
@@ -433,7 +445,7 @@ namespace Pastell
             //Recuperation de type des parametres
             parametre = "?id_e=" + id_e + "&id_d=" + id_d ?? "";
 
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(Gestionnaire(chemincertif, pwdcertif));
 
             byte[] byteArray = Encoding.ASCII.GetBytes(log + ":" + mdp);
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
@@ -473,7 +485,7 @@ namespace Pastell
             //Recuperation de type des parametres
             parametre = "?id_e=" + id_e + "&" + liste ?? "";
 
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(Gestionnaire(chemincertif, pwdcertif));
 
             byte[] byteArray = Encoding.ASCII.GetBytes(log + ":" + mdp);
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
@@ -526,7 +538,7 @@ namespace Pastell
             //Recuperation de type des parametres
             parametre = "?id_e=" + id_e + "&type=" + type ?? "";
 
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(Gestionnaire(chemincertif, pwdcertif));
 
             byte[] byteArray = Encoding.ASCII.GetBytes(log + ":" + mdp);
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
@@ -554,7 +566,7 @@ namespace Pastell
             string param = "";
             //chargement des parametres de la focntion
             param = "?id_e=" + id_e + "&id_d=" + id_d + "&type=" + type + parametre;
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(Gestionnaire(chemincertif, pwdcertif));
 
             byte[] byteArray = Encoding.ASCII.GetBytes(log + ":" + mdp);
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
@@ -577,7 +589,7 @@ namespace Pastell
             // file_number is always sent as 1, and the file_number argument is not read.
             param = "?id_e=" + id_e + "&id_d=" + id_d + "&field_name=" + field_name + "&file_name=" + file_name + "&file_number=1";
 
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(Gestionnaire(chemincertif, pwdcertif));
             var content = new ByteArrayContent(file_content);
 
             // The part is labelled as PDF whatever the field is.
@@ -610,7 +622,7 @@ namespace Pastell
 
             string param = "";
             param = "?id_e=" + id_e + "&id_d=" + id_d + "&field=" + field ?? "";
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(Gestionnaire(chemincertif, pwdcertif));
 
             byte[] byteArray = Encoding.ASCII.GetBytes(log + ":" + mdp);
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
@@ -632,7 +644,7 @@ namespace Pastell
         {
             string param = "";
             param = "?id_e=" + id_e + "&id_d=" + id_d + "&action=" + action ?? "";
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(Gestionnaire(chemincertif, pwdcertif));
 
             byte[] byteArray = Encoding.ASCII.GetBytes(log + ":" + mdp);
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
@@ -657,7 +669,7 @@ namespace Pastell
             param = "?id_e=" + id_e + "&id_d=" + id_d + "&id_user=" + id_user + "&type=" + type + "&format=" + format + "&offset=" + offset
                 + "&limite=" + limit ?? "";
 
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(Gestionnaire(chemincertif, pwdcertif));
 
             byte[] byteArray = Encoding.ASCII.GetBytes(log + ":" + mdp);
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
@@ -688,7 +700,7 @@ namespace Pastell
                 param = "?id_e=" + id_e + "&id_d=" + id_d + "&field=" + field ?? "";
             }
 
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(Gestionnaire(chemincertif, pwdcertif));
 
             byte[] byteArray = Encoding.ASCII.GetBytes(log + ":" + mdp);
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
@@ -713,7 +725,7 @@ namespace Pastell
 
             //creation du parametres de la fonction
             param = "?id_e=" + id_e + "&id_d=" + id_d + "&type=" + type + parametre ?? "";
-            HttpClient client = new HttpClient();
+            HttpClient client = new HttpClient(Gestionnaire(chemincertif, pwdcertif));
 
             byte[] byteArray = Encoding.ASCII.GetBytes(log + ":" + mdp);
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));

@@ -9,19 +9,48 @@ using Xunit;
 
 namespace Tests
 {
-    public class PastellTests : DossierDeTravail, IClassFixture<PastellTests.PastellServeur>
+    public class PastellTests : DossierDeTravail, IClassFixture<PastellTests.PastellServeur>, IClassFixture<PastellTests.PastellServeurCertificat>
     {
         public class PastellServeur : Serveur
         {
             public PastellServeur() : base("PastellServeur") { }
         }
 
-        private const string Pes = "<PES_Aller><Bordereau Id=\"1\" /></PES_Aller>";
-        private readonly string url;
+        // Un serveur qui exige le certificat client : un seul certificat autosigné de 127.0.0.1 sert au
+        // serveur et au client, et SSL_CERT_FILE le donne pour seule autorité aux deux processus.
+        public class PastellServeurCertificat : Serveur
+        {
+            public static readonly string Pfx = Path.Combine(Directory.CreateTempSubdirectory().FullName, "certificat.pfx");
 
-        public PastellTests(PastellServeur serveur)
+            public PastellServeurCertificat() : base("PastellServeur", "https", "--Kestrel:Endpoints:Https:Url={0} --Kestrel:Endpoints:Https:ClientCertificateMode=RequireCertificate"
+                + " --Kestrel:Endpoints:Https:Certificate:Path=" + Creer() + " --Kestrel:Endpoints:Https:Certificate:Password=test") { }
+
+            private static string Creer()
+            {
+                using (RSA cle = RSA.Create(2048))
+                {
+                    CertificateRequest demande = new CertificateRequest("CN=127.0.0.1", cle, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                    SubjectAlternativeNameBuilder noms = new SubjectAlternativeNameBuilder();
+                    noms.AddIpAddress(IPAddress.Loopback);
+                    demande.CertificateExtensions.Add(noms.Build());
+                    using (X509Certificate2 certificat = demande.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1)))
+                    {
+                        File.WriteAllBytes(Pfx, certificat.Export(X509ContentType.Pfx, "test"));
+                        File.WriteAllText(Pfx + ".pem", certificat.ExportCertificatePem());
+                    }
+                }
+                Environment.SetEnvironmentVariable("SSL_CERT_FILE", Pfx + ".pem");
+                return Pfx;
+            }
+        }
+
+        private const string Pes = "<PES_Aller><Bordereau Id=\"1\" /></PES_Aller>";
+        private readonly string url, urlCertificat;
+
+        public PastellTests(PastellServeur serveur, PastellServeurCertificat serveurCertificat)
         {
             url = serveur.Url;
+            urlCertificat = serveurCertificat.Url;
         }
 
         // lance Pastell sur un fichier parametre et rend le fichier retour, ou null s'il n'est pas écrit
@@ -31,12 +60,13 @@ namespace Tests
             return File.Exists(retour) ? XElement.Load(retour) : null;
         }
 
-        // lance Pastell sur un fichier parametre et rend le chemin du fichier retour
+        // lance Pastell sur un fichier parametre et rend le chemin du fichier retour ; les lignes données
+        // l'emportent sur l'adresse, le retour et l'entité par défaut
         private string Executer(params string[] lignes)
         {
             string retour = Path.Combine(dossier, "retour.xml");
             File.Delete(retour);
-            File.WriteAllLines(Path.Combine(dossier, "param.txt"), lignes.Concat(new[] { "url_pastell=" + url, "retour=" + retour, "id_entite=1" }));
+            File.WriteAllLines(Path.Combine(dossier, "param.txt"), new[] { "url_pastell=" + url, "retour=" + retour, "id_entite=1" }.Concat(lignes));
             Outils.Executer("003_Pastell/src", "Pastell", "param.txt", dossier);
             return retour;
         }
@@ -139,57 +169,17 @@ namespace Tests
         }
 
         [Fact]
-        public void UnMauvaisMotDePasseNEcritPasDeRetour()
+        public void ListeEntitePresenteLeCertificatClient()
         {
-            Assert.Null(Lancer("fonction=liste_entite", "id_login=admin", "mdp=faux"));
-        }
-    }
-
-    // Un serveur qui exige le certificat client : un seul certificat autosigné de 127.0.0.1 sert au
-    // serveur et au client, et SSL_CERT_FILE le donne pour seule autorité aux deux processus.
-    public class PastellCertificatTests : DossierDeTravail, IClassFixture<PastellCertificatTests.PastellServeurCertificat>
-    {
-        public class PastellServeurCertificat : Serveur
-        {
-            public static readonly string Pfx = Path.Combine(Directory.CreateTempSubdirectory().FullName, "certificat.pfx");
-
-            public PastellServeurCertificat() : base("PastellServeur", "https", "--Kestrel:Endpoints:Https:Url={0} --Kestrel:Endpoints:Https:ClientCertificateMode=RequireCertificate"
-                + " --Kestrel:Endpoints:Https:Certificate:Path=" + Creer() + " --Kestrel:Endpoints:Https:Certificate:Password=test") { }
-
-            private static string Creer()
-            {
-                using (RSA cle = RSA.Create(2048))
-                {
-                    CertificateRequest demande = new CertificateRequest("CN=127.0.0.1", cle, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-                    SubjectAlternativeNameBuilder noms = new SubjectAlternativeNameBuilder();
-                    noms.AddIpAddress(IPAddress.Loopback);
-                    demande.CertificateExtensions.Add(noms.Build());
-                    using (X509Certificate2 certificat = demande.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1)))
-                    {
-                        File.WriteAllBytes(Pfx, certificat.Export(X509ContentType.Pfx, "test"));
-                        File.WriteAllText(Pfx + ".pem", certificat.ExportCertificatePem());
-                    }
-                }
-                Environment.SetEnvironmentVariable("SSL_CERT_FILE", Pfx + ".pem");
-                return Pfx;
-            }
-        }
-
-        private readonly string url;
-
-        public PastellCertificatTests(PastellServeurCertificat serveur)
-        {
-            url = serveur.Url;
+            XElement retour = Lancer("fonction=liste_entite", "id_login=agent", "mdp=agent", "url_pastell=" + urlCertificat,
+                "certificat_chemin=" + PastellServeurCertificat.Pfx, "certificat_pwd=test");
+            Assert.Equal("Syndicat des eaux", (string)retour.Element("entite").Element("denomination"));
         }
 
         [Fact]
-        public void ListeEntitePresenteLeCertificatClient()
+        public void UnMauvaisMotDePasseNEcritPasDeRetour()
         {
-            string retour = Path.Combine(dossier, "retour.xml");
-            File.WriteAllLines(Path.Combine(dossier, "param.txt"), new[] { "fonction=liste_entite", "id_login=agent", "mdp=agent", "url_pastell=" + url,
-                "certificat_chemin=" + PastellServeurCertificat.Pfx, "certificat_pwd=test", "retour=" + retour });
-            Outils.Executer("003_Pastell/src", "Pastell", "param.txt", dossier);
-            Assert.Equal("Syndicat des eaux", (string)XElement.Load(retour).Element("entite").Element("denomination"));
+            Assert.Null(Lancer("fonction=liste_entite", "id_login=admin", "mdp=faux"));
         }
     }
 }

@@ -16,13 +16,13 @@ namespace GALSANIX
         // adresse du service, remplaçable par la clé urlwsdl du fichier parametre
         static string urlwsdl = "https://www.spl-xdemat.fr/Xfluco/wsdl.php?wsdl";
 
-        static void ListAck(string Iden,string mdp,string filtre,string idcoll,string retourXml,string cheminfichier)
+        static void ListAck(string iden,string mdp,string filtre,string idcoll,string retourXml,string cheminfichier)
         {
 
             SoapClient _client = new SoapClient(urlwsdl);
             // Values are concatenated as raw XML, so characters like "<" or "&" in a parameter
             // change the request structure.
-            XElement result = _client.Invoke("ListeAck", "<ident>" + Iden + "</ident>" + "<mdp>" + mdp + "</mdp>" + "<filtre>" + filtre + "</filtre>" + "<idcoll>" + idcoll + "</idcoll>");
+            XElement result = _client.Invoke("ListeAck", "<ident>" + iden + "</ident>" + "<mdp>" + mdp + "</mdp>" + "<filtre>" + filtre + "</filtre>" + "<idcoll>" + idcoll + "</idcoll>");
             
             result.Save(retourXml);
             File.Delete(cheminfichier);
@@ -54,7 +54,6 @@ namespace GALSANIX
                 accuse = el.Value;
             }
             byte[] decodeFromBase64 = Convert.FromBase64String(accuse);
-            string decodedString = decodeFromBase64.ToString();
 
             
             XmlDocument x = new XmlDocument();
@@ -77,13 +76,13 @@ namespace GALSANIX
             // le fichier est envoyé tel quel : ses octets en Base64, et sa taille en octets
             byte[] octets = File.ReadAllBytes(fichierdepot);
             string leng = octets.Length.ToString();
-            string result = Convert.ToBase64String(octets);
+            string contenu = Convert.ToBase64String(octets);
             
             string envoi = "<ident>" + iden + "</ident>";
             envoi += "<mdp>" + mdp + "</mdp>";
             envoi += "<fictab>";
             envoi += "<nom>" + docuobjet + "</nom>";
-            envoi += "<contenu>" + result + "</contenu>"; 
+            envoi += "<contenu>" + contenu + "</contenu>"; 
             envoi += "<taille>" + leng + "</taille>";
             envoi += "</fictab>";
             envoi += "<sourceflux>" + sourceflux + "</sourceflux>";
@@ -108,7 +107,7 @@ namespace GALSANIX
 
         static void Main(string[] argv)
         {
-            string[] secondSplit;    
+            string[] tableau;
             //----variable soap-----//
             
             string ident="";
@@ -122,15 +121,13 @@ namespace GALSANIX
             string retourXml = "";
             string fonction = "";            
 
-            SoapClient _client = new SoapClient(urlwsdl);
-
             // The parameter file path must be the first argument; with no argument this throws
             // before anything else runs.
             string[] lines = System.IO.File.ReadAllLines(argv[0]);
             foreach (String ligne in lines)
             {
-                secondSplit = ligne.Split('=');
-                switch (secondSplit[0])
+                tableau = ligne.Split('=');
+                switch (tableau[0])
                 {
                     case "ident":
                         // Each Substring offset equals the key length plus one for the "=", so a

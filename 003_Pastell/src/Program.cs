@@ -182,12 +182,12 @@ namespace Pastell
                     }
                     if (visuel_pdf != null && visuel_pdf != "")
                     {
-                        string[] nom_fichiers = visuel_pdf.Split('/');
-                        int lengths = nom_fichiers.Count();
-                        string noms = nom_fichiers[lengths - 1];
-                        byte[] fichier_contents = File.ReadAllBytes(visuel_pdf);
+                        string[] nom_fichier = visuel_pdf.Split('/');
+                        int length = nom_fichier.Count();
+                        string nom = nom_fichier[length - 1];
+                        byte[] fichier_content = File.ReadAllBytes(visuel_pdf);
                         ModifDocument(id, id_d, type, parametre, mdp, log, certificat_chemin, certificat_pwd, url_pastell);
-                        ModifDocuEnvoieFichier(id, id_d, type, parametre, "visuel_pdf", noms, fichier_contents, retour, mdp, log, certificat_chemin, certificat_pwd, url_pastell);
+                        ModifDocuEnvoieFichier(id, id_d, type, parametre, "visuel_pdf", nom, fichier_content, retour, mdp, log, certificat_chemin, certificat_pwd, url_pastell);
                     }
 
                     // In "depot" the signing action runs only when pour_signature is "oui". The
@@ -595,7 +595,6 @@ namespace Pastell
             // The part is labelled as PDF whatever the field is.
             content.Headers.ContentType = MediaTypeHeaderValue.Parse("application/pdf");
             var form = new MultipartFormDataContent();
-            MultipartContent datacontent = new MultipartContent();
             if (field_name == "visuel_pdf")
             {
                 form.Headers.ContentType = MediaTypeHeaderValue.Parse("application/pdf");
@@ -719,7 +718,7 @@ namespace Pastell
             
         }
 
-        private static void ModifDocuEnvoieFichier(int id_e,string id_d, string type,string parametre,string nomf,string nb,byte[] fichier, string retour, string mdp, string log, string chemincertif, string pwdcertif, string urlpastell)
+        private static void ModifDocuEnvoieFichier(int id_e,string id_d, string type,string parametre,string nomf,string nomfichier,byte[] fichier, string retour, string mdp, string log, string chemincertif, string pwdcertif, string urlpastell)
         {
             string param = "";
 
@@ -735,9 +734,9 @@ namespace Pastell
             //creation du Tableau de donnée 
             var corpsrequet = new ByteArrayContent(fichier);
             var datacontent = new MultipartFormDataContent();
-            // The file part is named after the form field (nomf), and nb becomes the file name in
+            // The file part is named after the form field (nomf), and nomfichier becomes the file name in
             // the part's Content-Disposition.
-            datacontent.Add(corpsrequet, nomf, nb);
+            datacontent.Add(corpsrequet, nomf, nomfichier);
             //recuperation de la reponse
             var response = client.PostAsync("/api/modif-document.php" + param, datacontent).Result;
 

@@ -415,15 +415,15 @@ namespace Pastell
                 // text, so the saved file has one uniquely named element per document. This
                 // assumes the first child holds the document id; if it is empty the name is just
                 // "Doc_".
-                foreach (XmlNode busi in doc.SelectSingleNode("root").SelectNodes("Document"))
+                foreach (XmlNode document in doc.SelectSingleNode("root").SelectNodes("Document"))
                 {
                     //recuperation de l'id du document en valeur
-                    var id_doc = busi.FirstChild.InnerText;
+                    var id_doc = document.FirstChild.InnerText;
                     //creation d'un element avec sont id en valeur
                     var mElement = doc.CreateElement("Doc_" + id_doc);
-                    mElement.InnerXml = busi.InnerXml;
+                    mElement.InnerXml = document.InnerXml;
                     //ajout des attributs
-                    foreach (XmlAttribute attr in busi.Attributes)
+                    foreach (XmlAttribute attr in document.Attributes)
                     {
                         var newAttr = (XmlAttribute)attr.Clone();
                         mElement.Attributes.Append(newAttr);
@@ -431,7 +431,7 @@ namespace Pastell
 
                     // Replacing inside the loop is possible because SelectNodes returns a static
                     // list taken before any node is swapped out.
-                    busi.ParentNode.ReplaceChild(mElement, busi);
+                    document.ParentNode.ReplaceChild(mElement, document);
                 }
                 doc.Save(retour);
             }

@@ -551,15 +551,11 @@ namespace Pastell
             response.EnsureSuccessStatusCode();
             //si la reponse est un code 200
             string responsetxt = response.Content.ReadAsStringAsync().Result;
-            if (response.IsSuccessStatusCode)
-            {
-                var js = JsonConvert.DeserializeXmlNode(responsetxt, "root");
-                // The new document's id is stored in the static id_d, which overwrites any
-                // id_document read from the parameter file; the later calls in "depot" take their
-                // id from here.
-                id_d = js.DocumentElement.SelectSingleNode("id_d").InnerText;
-
-            }
+            var js = JsonConvert.DeserializeXmlNode(responsetxt, "root");
+            // The new document's id is stored in the static id_d, which overwrites any
+            // id_document read from the parameter file; the later calls in "depot" take their
+            // id from here.
+            id_d = js.DocumentElement.SelectSingleNode("id_d").InnerText;
         }
         private static void ModifDocument(int id_e, string id_d, string type, string parametre, string mdp, string log, string chemincertif, string pwdcertif, string urlpastell)
         {
